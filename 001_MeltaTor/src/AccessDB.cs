@@ -64,10 +64,10 @@ namespace MeltaTor
                 DBPath = Path;
             }
 
-            // Folder and name are joined with a backslash, so DBPath D:\Data with DBName shop.mdb
-            // gives the source 'D:\Data\shop.mdb'; Share Exclusive mode keeps other processes out
-            // of the file while the connection is open.
-            connection.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source='" + DBPath + @"\" + DBName + "'; Jet OLEDB:Database Password=" + Password +
+            // Folder and name are joined with the system's separator, so DBPath D:\Data with DBName
+            // shop.mdb gives the source 'D:\Data\shop.mdb'; Share Exclusive mode keeps other
+            // processes out of the file while the connection is open.
+            connection.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source='" + System.IO.Path.Combine(DBPath, DBName) + "'; Jet OLEDB:Database Password=" + Password +
             ";Persist Security Info=True; Mode= Share Exclusive; Jet OLEDB:System Database=system.mdw;";
         }
         /// <summary>
@@ -78,7 +78,7 @@ namespace MeltaTor
         {
             // Points to a .bac file in a Backup folder beside the executable, matching the only
             // extension DatabaseRestore accepts.
-            return Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\Backup\DBBackup.bac";
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Backup", "DBBackup.bac");
         }
         /// <summary>
         /// گرفتن نام ستون های جدول
@@ -277,7 +277,7 @@ namespace MeltaTor
                 // Copies the database file and overwrites any file already at fileName; the
                 // extension is not checked here, so the copy can be restored later only if it ends
                 // in .bac.
-                File.Copy(DBPath + @"\" + DBName, fileName, true);
+                File.Copy(Path.Combine(DBPath, DBName), fileName, true);
 
                 return true;
             }
@@ -308,7 +308,7 @@ namespace MeltaTor
                     return false;
                 }
 
-                var dbPath = DBPath + @"\" + DBName;
+                var dbPath = Path.Combine(DBPath, DBName);
 
                 // File.Copy without overwrite throws when the target exists, so the current file
                 // is removed first; File.Delete does nothing when the file is missing.

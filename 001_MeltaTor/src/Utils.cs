@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -356,9 +355,28 @@ namespace MeltaTor
             }
             return tb;
         }
+        /// <summary>
+        /// One T per row, each public property whose name is a column set to the row's value; a
+        /// database null leaves the property at its default.
+        /// </summary>
         public static List<T> ToList<T>(DataTable dt)
         {
             var lst = new List<T>();
+            var props = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.CanWrite && dt.Columns.Contains(p.Name)).ToList();
+            foreach (DataRow row in dt.Rows)
+            {
+                var item = Activator.CreateInstance<T>();
+                foreach (var prop in props)
+                {
+                    if (row[prop.Name] != DBNull.Value)
+                    {
+                        var type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                        prop.SetValue(item, Convert.ChangeType(row[prop.Name], type));
+                    }
+                }
+                lst.Add(item);
+            }
             return lst;
         }
 
