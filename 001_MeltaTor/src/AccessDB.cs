@@ -477,6 +477,14 @@ namespace MeltaTor
             }
         }
         /// <summary>
+        /// اجرای دستور با پارامتر با کنترل خطا، each "?" taking the next value; true unless it failed.
+        /// </summary>
+        public static bool ExecuteParameterCommand(string cmdstr, params object[] values)
+        {
+            ExecuteParameterCommand(cmdstr, values.ToList());
+            return Result;
+        }
+        /// <summary>
         /// اجرای دستور عمومی با کنترل خطا و گرفتن مقدار خروجی دستور
         /// </summary>
         /// <param name="cmdstr"></param>

@@ -134,6 +134,7 @@ namespace CalsaTia
 					Settings.AppPassword = pasNew.Password;
 					if (Settings_Tbl.Update(Settings))
 					{
+						App.Settings = Settings;
 						tbxNewUser.Text = "";
 						pasCur.Password = "";
 						pasNew.Password = "";

@@ -6,6 +6,7 @@
  * as whole objects or as SQL strings built here.
  */
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media;
 
 namespace CalsaTia.Model
@@ -191,12 +192,12 @@ namespace CalsaTia.Model
         }
 
         /// <summary>
-        /// Fills only ID and Result on the returned objects; every other property keeps its
-        /// default.
+        /// Fills only ID, Result and Subject on the returned objects; every other property keeps
+        /// its default.
         /// </summary>
         public static List<Factor_Tbl> SelectByParentID(int ParentID)
         {
-            string query = string.Format("SELECT ID, Result, Status FROM Factor_Tbl WHERE ParentID = {0}", ParentID);
+            string query = string.Format("SELECT ID, Result, Subject FROM Factor_Tbl WHERE ParentID = {0}", ParentID);
             return MeltaTor.AccessDB.ExecuteCommand<Factor_Tbl>(query);
         }
 
@@ -224,6 +225,32 @@ namespace CalsaTia.Model
         public static bool UpdateResult(Factor_Tbl item)
         {
             return MeltaTor.AccessDB.ExecuteCommand(string.Format("UPDATE Factor_Tbl SET Result = {0} WHERE ID = {1}", item.Result, item.ID));
+        }
+
+        /// <summary>
+        /// Records a send on the row with item.ID: its Result, UID, ReferenceNumber and TaxID.
+        /// </summary>
+        public static bool UpdateSend(Factor_Tbl item)
+        {
+            return MeltaTor.AccessDB.ExecuteParameterCommand("UPDATE Factor_Tbl SET Result = ?, UID = ?, ReferenceNumber = ?, TaxID = ? WHERE ID = ?",
+                item.Result, item.UID, item.ReferenceNumber, item.TaxID, item.ID);
+        }
+
+        /// <summary>
+        /// Changes only the Subject column of the row with item.ID.
+        /// </summary>
+        public static bool UpdateSubject(Factor_Tbl item)
+        {
+            return MeltaTor.AccessDB.ExecuteParameterCommand("UPDATE Factor_Tbl SET Subject = ? WHERE ID = ?", item.Subject, item.ID);
+        }
+
+        /// <summary>
+        /// The invoice with that ID from SelectAll's list, with its seller and customer names;
+        /// null when there is none.
+        /// </summary>
+        public static Factor_Tbl GetById(int ID)
+        {
+            return SelectAll()?.FirstOrDefault(p => p.ID == ID);
         }
 
         public static bool Insert(Factor_Tbl obj)

@@ -12,7 +12,6 @@ using System.Windows;
 using TaxCollectData.Library.Business;
 using TaxCollectData.Library.Dto.Config;
 using TaxCollectData.Library.Dto.Content;
-using TaxCollectData.Library.Enums;
 using TaxCollectData.Library.Dto.Properties;
 using System.Timers;
 using TaxCollectData.Library.Dto.Transfer;

@@ -283,7 +283,7 @@ namespace CalsaTia.Windows
                         }
 
                         // All lines are written in one call by converting the list to a DataTable.
-                        if (AccessDB.InsertDataTable<FactorDetail_Tbl>(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
+                        if (AccessDB.InsertDataTable(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
                         {
                             var SelectedSeller = cbxSeller.SelectedItem as Seller_Tbl;
                             // TaxLib is set up with this seller's UniqueID and PrivateKey right
@@ -453,7 +453,7 @@ namespace CalsaTia.Windows
                             i.FactorID = lastID;
                         }
 
-                        if (AccessDB.InsertDataTable<FactorDetail_Tbl>(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
+                        if (AccessDB.InsertDataTable(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
                         {
                             var SelectedSeller = cbxSeller.SelectedItem as Seller_Tbl;
                             TaxLib.Init(SelectedSeller.UniqueID, SelectedSeller.PrivateKey);
@@ -581,7 +581,7 @@ namespace CalsaTia.Windows
                                 i.FactorID = lastID;
                             }
 
-                            if (AccessDB.InsertDataTable<FactorDetail_Tbl>(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
+                            if (AccessDB.InsertDataTable(Utils.ToDataTable<FactorDetail_Tbl>(FactorDetails)))
                             {
                                 var SelectedSeller = cbxSeller.SelectedItem as Seller_Tbl;
                                 TaxLib.Init(SelectedSeller.UniqueID, SelectedSeller.PrivateKey);
@@ -785,9 +785,8 @@ namespace CalsaTia.Windows
                     if (Factor_Tbl.UpdateSend(item))
                     {
                         // A successful correction or cancellation also calls UpdateSubject on the
-                        // parent row. This branch tests SubjectType, while the other handlers set
-                        // Subject.
-                        if ((item.SubjectType == (int)FactorSubjectEnum.Deportation || item.SubjectType == (int)FactorSubjectEnum.Correction) && item.ParentID > 0)
+                        // parent row.
+                        if ((item.Subject == (int)FactorSubjectEnum.Deportation || item.Subject == (int)FactorSubjectEnum.Correction) && item.ParentID > 0)
                         {
                             Factor_Tbl.UpdateSubject(Factor_Tbl.GetById(item.ParentID));
                         }
@@ -1057,7 +1056,8 @@ namespace CalsaTia.Windows
 
                             // Failed checks are silent here. They are counted into one warning
                             // shown after the loop, and the progress bar still advances.
-                            if (!CheckValues(seller, customer, FactorDetails))
+                            var details = FactorDetail_Tbl.Select(item.ID);
+                            if (!CheckValues(seller, customer, details))
                             {
                                 dataError = true;
                                 prgAll.Value++;
@@ -1065,7 +1065,7 @@ namespace CalsaTia.Windows
                                 continue;
                             }
 
-                            var response = TaxLib.SendInvoices(seller, customer, item, FactorDetails);
+                            var response = TaxLib.SendInvoices(seller, customer, item, details);
                             UpdateFactorWithoutMessage(item, response);
 
                             prgAll.Value++;

@@ -260,7 +260,7 @@ namespace CalsaTia.Windows
                             Filter += " AND ";
                         }
 
-                        Filter += String.Format("Factor_Tbl.Status = {0}", Status);
+                        Filter += String.Format("Factor_Tbl.Subject = {0}", Status);
                         Anded = true;
                     }
                 }

@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using CalsaTia.Model;
 using CalsaTia.Sources;
-using CalsaTia.UserControls;
 using CalsaTia.Windows;
 
 namespace CalsaTia.Windows

@@ -6,7 +6,6 @@
  * while it has not passed. When ActiveResult is null, every box stays empty.
  */
 using MehrControls;
-using MehrControls.CustomControls;
 using MeltaTor;
 using System;
 using System.Globalization;

@@ -1,0 +1,11 @@
+CREATE TABLE Settings_Tbl (ID COUNTER PRIMARY KEY, DatabaseVersion Long, AppVersion Text(50), AppColor Text(50), AppUsername Text(100), AppPassword Text(100), DatabaseBackupDate Text(50), ExpairDate Text(50), TitleBarColor Text(50));
+CREATE TABLE Unit_Tbl (ID COUNTER PRIMARY KEY, [Row] Long, Code Text(50), Name Text(100));
+CREATE TABLE Goods_Tbl (ID COUNTER PRIMARY KEY, Code Text(50), Name Text(255), UniqueID Text(50), Price Long, ValueRate Decimal(18,4), UnitID Long, Description Memo);
+CREATE TABLE Customer_Tbl (ID COUNTER PRIMARY KEY, Type Long, Name Text(255), EconomicalNo Text(50), NationalID Text(50), RegistrationNo Text(50), Province Text(100), City Text(100), Address Memo, PostalCode Text(50), PhoneNo Text(50), FaxNo Text(50), Description Memo);
+CREATE TABLE Seller_Tbl (ID COUNTER PRIMARY KEY, Name Text(255), EconomicalNo Text(50), NationalID Text(50), RegistrationNo Text(50), UniqueID Text(50), PostalCode Text(50), PhoneNo Text(50), FaxNo Text(50), Address Memo, Province Text(100), City Text(100), CSR Memo, PrivateKey Memo, PublicKey Memo, Description Memo);
+CREATE TABLE Factor_Tbl (ID COUNTER PRIMARY KEY, SellerID Long, CustomerID Long, DateStr Text(10), FactorNo Text(50), UID Text(100), TaxID Text(100), ReferenceNumber Text(100), TotalAmount Long, TotalDiscount Long, TotalAmountBeforeDiscount Long, TotalTaxAmount Long, TotalTaxShare Long, Result Long, Type Long, Pattern Long, Subject Long, PaymentType Long, ImportNumber Long, FiscalYear Long, TimeStr Text(10), ParentID Long);
+CREATE TABLE FactorDetail_Tbl (ID COUNTER PRIMARY KEY, GoodsID Long, GoodsCount Long, DiscountAmount Long, FactorID Long, GoodsPrice Long, GoodsValueRate Decimal(18,4), ImportNumber Long);
+INSERT INTO Settings_Tbl (DatabaseVersion, AppVersion, AppColor, AppUsername, AppPassword, DatabaseBackupDate, ExpairDate, TitleBarColor) VALUES (1, '1.0.0', '#FF1E6FA8', 'admin', '1', '', '', '');
+INSERT INTO Unit_Tbl ([Row], Code, Name) VALUES (1, '1627', 'عدد');
+INSERT INTO Unit_Tbl ([Row], Code, Name) VALUES (2, '164', 'کیلوگرم');
+INSERT INTO Unit_Tbl ([Row], Code, Name) VALUES (3, '165', 'متر');
