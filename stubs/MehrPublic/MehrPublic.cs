@@ -19,7 +19,6 @@ namespace MehrPublic
     {
         public bool IsSuccess { get; set; }
         public string Message { get; set; }
-        public T Data { get; set; }
     }
 
     public static class CryptorEngine

@@ -10,7 +10,6 @@ namespace TaxCollectData.Library.Dto
 {
     public class HttpResponse<T>
     {
-        public int Status { get; set; }
         public T Body { get; set; }
     }
 }
@@ -115,7 +114,6 @@ namespace TaxCollectData.Library.Dto.Transfer
 
     public class ServerInformationModel
     {
-        public long ServerTime { get; set; }
     }
 
     public class EconomicCodeModel
@@ -143,27 +141,21 @@ namespace TaxCollectData.Library.Dto.Transfer
         public string Uid { get; set; }
         public string ReferenceNumber { get; set; }
         public string ErrorCode { get; set; }
-        public string ErrorDetail { get; set; }
     }
 
     public class ErrorModel
     {
-        public string ErrorCode { get; set; }
         public string Detail { get; set; }
     }
 
     public class AsyncResponseModel
     {
-        public long Timestamp { get; set; }
         public List<PacketResponse> Result { get; set; }
         public List<ErrorModel> Errors { get; set; }
     }
 
     public class InquiryResultModel
     {
-        public string ReferenceNumber { get; set; }
-        public string Uid { get; set; }
-        public string Status { get; set; }
         public InquiryData Data { get; set; }
     }
 

@@ -92,7 +92,7 @@ namespace TaxCollectData.Library.Business
         public ServerInformationModel GetServerInformation()
         {
             Check(false);
-            return new ServerInformationModel { ServerTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+            return new ServerInformationModel();
         }
 
         public TokenModel RequestToken()
@@ -122,12 +122,12 @@ namespace TaxCollectData.Library.Business
 
         public HttpResponse<AsyncResponseModel> SendInvoices(List<InvoiceDto> invoices)
         {
-            var body = new AsyncResponseModel { Timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+            var body = new AsyncResponseModel();
             var refusal = Refusal(true);
             if (refusal != null)
             {
-                body.Errors = new List<ErrorModel> { new ErrorModel { ErrorCode = "401", Detail = refusal } };
-                return new HttpResponse<AsyncResponseModel> { Status = 401, Body = body };
+                body.Errors = new List<ErrorModel> { new ErrorModel { Detail = refusal } };
+                return new HttpResponse<AsyncResponseModel> { Body = body };
             }
             body.Result = new List<PacketResponse>();
             body.Errors = new List<ErrorModel>();
@@ -135,14 +135,14 @@ namespace TaxCollectData.Library.Business
             {
                 if (invoice?.Header == null)
                 {
-                    body.Result.Add(new PacketResponse { Uid = Guid.NewGuid().ToString(), ErrorCode = "400", ErrorDetail = "The invoice has no header." });
+                    body.Result.Add(new PacketResponse { Uid = Guid.NewGuid().ToString(), ErrorCode = "The invoice has no header." });
                     continue;
                 }
                 var record = new Sent { Uid = Guid.NewGuid().ToString(), ReferenceNumber = Guid.NewGuid().ToString(), ClientId = clientId, Data = Inspect(invoice) };
                 sent.Add(record);
                 body.Result.Add(new PacketResponse { Uid = record.Uid, ReferenceNumber = record.ReferenceNumber });
             }
-            return new HttpResponse<AsyncResponseModel> { Status = 200, Body = body };
+            return new HttpResponse<AsyncResponseModel> { Body = body };
         }
 
         public List<InquiryResultModel> InquiryByReferenceId(List<string> referenceIds)
@@ -157,13 +157,7 @@ namespace TaxCollectData.Library.Business
             return sent.Where(s => ids.Any(i => i.Uid == s.Uid && i.FiscalId == s.ClientId)).Select(Result).ToList();
         }
 
-        static InquiryResultModel Result(Sent s) => new InquiryResultModel
-        {
-            ReferenceNumber = s.ReferenceNumber,
-            Uid = s.Uid,
-            Status = s.Data.success ? "SUCCESS" : "FAILED",
-            Data = s.Data
-        };
+        static InquiryResultModel Result(Sent s) => new InquiryResultModel { Data = s.Data };
 
         /// <summary>
         /// Errors: a header without tax ID, time or seller ID; a line without goods ID or unit, or
