@@ -1,8 +1,9 @@
 /*
  * The start of the program. It opens the database beside the program (making it from the schema
- * when the file is missing), loads the settings row, applies the program's colour, and shows
- * Login, whose constructor runs the licence check. It also keeps what the windows share: the
- * licence result, the settings, the program's name and version, and the back-up and expiry helpers.
+ * when the file is missing, and on Windows the workgroup file too), loads the settings row,
+ * applies the program's colour, and shows Login, whose constructor runs the licence check. It also
+ * keeps what the windows share: the licence result, the settings, the program's name and version,
+ * and the back-up and expiry helpers.
  */
 using System;
 using System.Globalization;
@@ -38,6 +39,7 @@ namespace CalsaTia
         {
             AccessDB.SetConnectionString(DatabasePassword, DatabaseName);
             var path = Path.Combine(AccessDB.CurrentPath, DatabaseName);
+            Database.CreateWorkgroup();
             if (!File.Exists(path))
                 Database.Create(path, DatabasePassword);
             Settings = Settings_Tbl.Select();

@@ -222,7 +222,7 @@ namespace CalsaTia
 		{
 			try
 			{
-				Process.Start(new ProcessStartInfo("http://www.instagram.com/examplevendor"));
+				Process.Start(new ProcessStartInfo("http://www.instagram.com/examplevendor") { UseShellExecute = true });
 			}
 			catch
 			{
@@ -233,7 +233,7 @@ namespace CalsaTia
 		{
 			try
 			{
-				Process.Start(new ProcessStartInfo("http://www.telegram.com/exampledeveloper"));
+				Process.Start(new ProcessStartInfo("http://www.telegram.com/exampledeveloper") { UseShellExecute = true });
 			}
 			catch
 			{
@@ -250,7 +250,7 @@ namespace CalsaTia
 		{
 			try
 			{
-				Process.Start(new ProcessStartInfo("http://www.vendor.example"));
+				Process.Start(new ProcessStartInfo("http://www.vendor.example") { UseShellExecute = true });
 			}
 			catch
 			{
@@ -288,7 +288,7 @@ namespace CalsaTia
 		{
 			try
 			{
-				Process.Start(new ProcessStartInfo("http://www.developer.example/"));
+				Process.Start(new ProcessStartInfo("http://www.developer.example/") { UseShellExecute = true });
 			}
 			catch
 			{

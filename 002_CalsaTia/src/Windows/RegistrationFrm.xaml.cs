@@ -613,7 +613,7 @@ namespace CalsaTia.Windows
         {
             try
             {
-                Process.Start(new ProcessStartInfo("http://www.softvendor.example"));
+                Process.Start(new ProcessStartInfo("http://www.softvendor.example") { UseShellExecute = true });
             }
             catch
             { }
