@@ -1,7 +1,8 @@
 /*
- * Text boxes for numbers: NumericTextBox and AmountTextBox take digits only and give an int,
- * FloatNumberCtrl takes digits and one decimal point and gives a float. Typed or pasted text that
- * would break that is refused. An empty box reads as 0.
+ * Text boxes for numbers: NumericTextBox and AmountTextBox take the digits 0-9 only and give an
+ * int, FloatNumberCtrl takes those digits and one decimal point and gives a float. Typed or pasted
+ * text that would break that is refused (other digits too, such as Persian ones, which the number
+ * and the callers that read the text would not read). An empty box reads as 0.
  */
 using System.Globalization;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace MehrControls
         /// <summary>
         /// Whether text would be a valid content of the box.
         /// </summary>
-        protected virtual bool IsValid(string text) => text.All(char.IsDigit);
+        protected virtual bool IsValid(string text) => text.All(char.IsAsciiDigit);
 
         string Proposed(string input) => Text.Remove(SelectionStart, SelectionLength).Insert(SelectionStart, input);
 
@@ -67,6 +68,6 @@ namespace MehrControls
             set => Text = value.ToString(CultureInfo.InvariantCulture);
         }
 
-        protected override bool IsValid(string text) => text.All(c => char.IsDigit(c) || c == '.') && text.Count(c => c == '.') <= 1;
+        protected override bool IsValid(string text) => text.All(c => char.IsAsciiDigit(c) || c == '.') && text.Count(c => c == '.') <= 1;
     }
 }

@@ -2,13 +2,15 @@
  * An editable combo box that filters as the user types. The filter is set on the default
  * collection view of ItemsSource, so a grid bound to the same list narrows with it, and empty
  * text shows everything. An item is matched on its SearchName where it has one, otherwise on its
- * DisplayMemberPath value; with no DisplayMemberPath an item shows its SearchName.
+ * DisplayMemberPath value; with no DisplayMemberPath an item shows its SearchName. Once an item
+ * is chosen and the box shows its text, every item shows again.
  */
 using System;
 using System.Collections;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Threading;
 
 namespace MehrControls
 {
@@ -40,6 +42,17 @@ namespace MehrControls
             return (property != null ? property.GetValue(item) : item)?.ToString() ?? "";
         }
 
+        // The text that the box shows for an item.
+        string ShownText(object item) => string.IsNullOrEmpty(DisplayMemberPath) ? TextOf(item) : item?.GetType().GetProperty(DisplayMemberPath)?.GetValue(item)?.ToString() ?? "";
+
+        protected override void OnDropDownOpened(EventArgs e)
+        {
+            base.OnDropDownOpened(e);
+            // Opening selects the text, so the next key would replace what was typed.
+            if (GetTemplateChild("PART_EditableTextBox") is TextBox box)
+                Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() => box.Select(box.Text.Length, 0)));
+        }
+
         void ApplyFilter()
         {
             if (ItemsSource == null)
@@ -47,7 +60,7 @@ namespace MehrControls
             var view = CollectionViewSource.GetDefaultView(ItemsSource);
             var text = Text;
             // Choosing an item puts its own text in the box, which must not hide the others.
-            if (string.IsNullOrEmpty(text) || (SelectedItem != null && TextOf(SelectedItem) == text))
+            if (string.IsNullOrEmpty(text) || (SelectedItem != null && ShownText(SelectedItem) == text))
                 view.Filter = null;
             else
                 view.Filter = item => TextOf(item).IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0;

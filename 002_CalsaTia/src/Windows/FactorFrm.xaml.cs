@@ -185,8 +185,12 @@ namespace CalsaTia.Windows
             else
             {
                 // Searches the in-memory Factors list, not the store. It therefore sees only the
-                // invoices RefreshData last loaded, which may be filtered by InputFactorNo.
-                if (Factors.Where(p => p.ID != id && p.FactorNo == tbxFactorNo.Text).Any())
+                // invoices RefreshData last loaded, which may be filtered by InputFactorNo. The
+                // invoice id and those it corrects, up its ParentID chain, keep their number.
+                var chain = new List<int> { id };
+                for (var f = Factors.FirstOrDefault(p => p.ID == id); f != null && f.ParentID != 0; f = Factors.FirstOrDefault(p => p.ID == f.ParentID))
+                    chain.Add(f.ParentID);
+                if (Factors.Where(p => !chain.Contains(p.ID) && p.FactorNo == tbxFactorNo.Text).Any())
                 {
                     new PersianMessageBox().Show("شماره صورتحساب تکراری می باشد.\nدر صورت ثبت صورتحساب جدید ابتدا دکمه جدید را انتخاب نمایید.", "پیام", PMBButtons.OK, PMBIcons.Information);
                     return true;
@@ -390,8 +394,8 @@ namespace CalsaTia.Windows
 
                 #endregion
 
-                // Passing item.ID lets the correction keep the same FactorNo without being flagged
-                // as a duplicate.
+                // Passing item.ID lets the correction keep the FactorNo of its chain without being
+                // flagged as a duplicate.
                 if (CheckData(item.ID))
                     return;
 
@@ -885,8 +889,8 @@ namespace CalsaTia.Windows
 
                     this.Cursor = Cursors.Wait;
 
-                    // Sends the lines loaded when the invoice was selected. TaxLib.Init is not
-                    // called here.
+                    // Sends the lines loaded when the invoice was selected.
+                    TaxLib.Init(seller.UniqueID, seller.PrivateKey);
                     var response = TaxLib.SendInvoices(seller, this.cbxCustomer.SelectedItem as Customer_Tbl, item, FactorDetails);
                     // The cursor is reset before UpdateFactor because UpdateFactor may open
                     // dialogs.
@@ -1264,7 +1268,7 @@ namespace CalsaTia.Windows
                 {
                     if (new PersianMessageBox().Show("آیا مایل به حذف صورتحساب مورد نظر هستید؟", "اخطار", PMBButtons.YesNo, PMBIcons.Information) == PMBResult.Yes)
                     {
-                        if (Factor_Tbl.Delete(item.ID))
+                        if (FactorDetail_Tbl.DeleteAll(item.ID) && Factor_Tbl.Delete(item.ID))
                         {
                             new PersianMessageBox().Show("حذف از سیستم با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Notification);
                             RefreshData();

@@ -142,7 +142,7 @@ namespace CalsaTia.Windows
                 return true;
             }
 
-            if (Goods.Where(p => p.ID != id && p.Code == tbxCode.Text).Any())
+            if (!String.IsNullOrEmpty(tbxCode.Text) && Goods.Where(p => p.ID != id && p.Code == tbxCode.Text).Any())
             {
                 var msg = new PersianMessageBox();
                 msg.Show("شماره اقتصادی تکراری می باشد.", "پیام", PMBButtons.OK, PMBIcons.Information);

@@ -367,7 +367,7 @@ namespace CalsaTia.Windows
                     //Customer
                     Factors.Add(factor);
 
-                    Customer_Tbl customer = Customers.Where(p => p.NationalID == factor.CustomerNationalID || p.EconomicalNo == factor.CustomerEconomicalCode).FirstOrDefault();
+                    Customer_Tbl customer = Customers.Where(p => (!string.IsNullOrEmpty(factor.CustomerNationalID) && p.NationalID == factor.CustomerNationalID) || (!string.IsNullOrEmpty(factor.CustomerEconomicalCode) && p.EconomicalNo == factor.CustomerEconomicalCode)).FirstOrDefault();
 
                     if (customer == null)
                     {
