@@ -59,6 +59,12 @@ namespace Tests
             Assert.Equal("007", ann.Note);
             Assert.Equal(1, AccessDB.GetTableRowsCount<Person>());
             Assert.Equal(1, AccessDB.ExecuteCommandScalar("SELECT COUNT(*) FROM Person WHERE Name = 'Ann'"));
+
+            // A type without a property for every column, and a row with nulls in number columns.
+            Assert.True(AccessDB.InsertCommand(new NameOnly.Person { Name = "Eve" }));
+            var eve = AccessDB.SelectAll<Person>().Last();
+            Assert.Equal("Eve", eve.Name);
+            Assert.Null(eve.Age);
         }
 
         [Fact]
@@ -68,13 +74,6 @@ namespace Tests
             var bob = AccessDB.ExecuteCommand<Person>("SELECT TOP 1 * FROM Person WHERE Name = 'Bob'").Single();
             Assert.Null(bob.Age);
             Assert.Equal(2m, bob.Salary);
-        }
-
-        [Fact]
-        public void SelectAllFailsOnANullNumber()
-        {
-            AccessDB.InsertCommand(new Person { Name = "Bob", Salary = 2 });
-            Assert.Null(AccessDB.SelectAll<Person>());
         }
 
         [Fact]
@@ -123,6 +122,9 @@ namespace Tests
 
             Assert.True(AccessDB.DatabaseRestore(backup));
             Assert.Equal("Ann", AccessDB.SelectAll<Person>().Single().Name);
+
+            Assert.False(AccessDB.DatabaseRestore(Path.Combine(folder, "none.bac")));
+            Assert.Equal("Ann", AccessDB.SelectAll<Person>().Single().Name);
         }
 
         [Fact]
@@ -136,13 +138,25 @@ namespace Tests
             Assert.False(AccessDB.InsertDataTable(Utils.ToDataTable(new List<Missing> { new Missing() })));
             Assert.Equal(0, AccessDB.GetTableColumnCount("Missing"));
             Assert.Empty(AccessDB.GetTableColumnNames("Missing"));
+            Assert.Equal(0, AccessDB.GetTableRowsCount<Missing>());
             Assert.True(AccessDB.InsertCommand(Ann));
+            Assert.Equal(-1, AccessDB.GetLastID<Missing>());
+            Assert.Equal(1, AccessDB.GetTableRowsCount<Person>());
         }
 
         public class Missing
         {
             public int ID { get; set; }
             public string Name { get; set; }
+        }
+
+        public static class NameOnly
+        {
+            public class Person
+            {
+                public int ID { get; set; }
+                public string Name { get; set; }
+            }
         }
     }
 }

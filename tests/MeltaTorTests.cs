@@ -156,6 +156,7 @@ namespace Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
             Assert.Equal("<root><item><Id>4</Id></item></root>", Xml.GenerateSQLXml(new List<int> { 4 }, "Id"));
+            Assert.Equal("a & <b>", System.Xml.Linq.XElement.Parse(Xml.GenerateSQLXml(new List<Row> { new Row { Name = "a & <b>" } })).Element("item").Element("Name").Value);
             Assert.Equal("<root><item><Key>Id</Key><Value>0</Value></item><item><Key>Name</Key><Value></Value></item><item><Key>Price</Key><Value></Value></item></root>", Xml.GenerateKeyValueTagXml(new Row()));
             Assert.Equal("a,b", Xml.ConvertToStringComma(new[] { "a", "b" }));
         }
@@ -188,6 +189,7 @@ namespace Tests
             var text = File.ReadAllText(log, System.Text.Encoding.Unicode);
             Assert.Contains("first fault", text);
             Assert.Contains("second fault", text);
+            Assert.Contains("note", text);
             Assert.Contains("--------------------" + PersianDate.MiladyToShamsiDot(DateTime.Now), text);
             File.Delete(log);
         }

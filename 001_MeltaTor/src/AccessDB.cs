@@ -250,14 +250,13 @@ namespace MeltaTor
                     connection.Open();
 
                     Count = (int)cmd.ExecuteScalar();
-
-                    connection.Close();
                 }
                 catch (Exception ex)
                 {
                     ex.ErrorHandle(false);
 
                 }
+                connection.Close();
             }
 
             return Count;
@@ -310,11 +309,9 @@ namespace MeltaTor
 
                 var dbPath = Path.Combine(DBPath, DBName);
 
-                // File.Copy without overwrite throws when the target exists, so the current file
-                // is removed first; File.Delete does nothing when the file is missing.
-                File.Delete(dbPath);
-
-                File.Copy(fileName, dbPath);
+                // The copy overwrites the current file only once the back-up has been opened, so a
+                // missing or unreadable back-up leaves the database as it was.
+                File.Copy(fileName, dbPath, true);
 
                 return true;
             }
@@ -504,15 +501,13 @@ namespace MeltaTor
                     // ExecuteScalar returns the first column of the first row, or null when the
                     // query returns no rows, which is also the result after an error.
                     result = cmd.ExecuteScalar();
-
-                    connection.Close();
-
                 }
                 catch (Exception ex)
                 {
                     Result = false;
                     ex.ErrorHandle(false);
                 }
+                connection.Close();
             }
 
             return result;
@@ -535,9 +530,8 @@ namespace MeltaTor
                 {
                     var cmd = new OleDbCommand();
                     cmd.Connection = connection;
-                    // Unlike ExecuteCommand<T>, there is no database-null check, so a null in a
-                    // non-string column becomes "", fails conversion, and the whole call returns
-                    // null.
+                    // As in ExecuteCommand<T>, a database null in a non-string column reads as empty
+                    // text and sets the property to null.
                     cmd.CommandText = "select * from " + typeof(T).Name;
                     connection.Open();
 
@@ -554,7 +548,7 @@ namespace MeltaTor
                                 {
 
                                     typeof(T).GetProperty(SR.GetName(i))
-                                        .SetValue(Object, Convert.ChangeType(SR[i].ToString(), SR.GetFieldType(i)));
+                                        .SetValue(Object, SR.GetFieldType(i) != typeof(string) && string.IsNullOrEmpty(SR[i].ToString()) ? null : Convert.ChangeType(SR[i].ToString(), SR.GetFieldType(i)));
 
                                 }
 
@@ -606,8 +600,9 @@ namespace MeltaTor
                 foreach (var col in cols)
                 {
                     // The column named ID is left out of both the column list and the value list,
-                    // so the new row takes no ID from obj.
-                    if (col != "ID")
+                    // so the new row takes no ID from obj; so is a column that T has no property
+                    // for, which keeps its default.
+                    if (col != "ID" && props.Any(p => p.Name == col))
                         cmd += col + ",";
                 }
 
@@ -617,9 +612,8 @@ namespace MeltaTor
                 {
                     if (col != "ID")
                     {
-                        // The two loops line up only when every non-ID column has a property of
-                        // the same name: the first loop names every such column, but this one adds
-                        // a placeholder only where a property exists.
+                        // Both loops keep the same columns, so each named column gets one
+                        // placeholder.
                         var prop = props.Where(p => p.Name == col).FirstOrDefault();
 
                         if (prop != null)

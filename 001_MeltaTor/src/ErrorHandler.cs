@@ -1,6 +1,7 @@
 /*
  * Two extension methods append an exception's full text to Error log.txt, framed by dashed lines
- * and a heading with the date from PersianDate.MiladyToShamsiDot followed by the hour and minute.
+ * and a heading with the date from PersianDate.MiladyToShamsiDot followed by the hour and minute;
+ * the second writes the caller's message above it.
  */
 using System;
 using System.IO;
@@ -49,7 +50,7 @@ namespace MeltaTor
             {
                 File.AppendAllText("Error log.txt",
                      $"--------------------{PersianDate.MiladyToShamsiDot(DateTime.Now)} {dt.Hour:00}:{dt.Minute:00}--------------------\r\n\r\n" +
-                     $"{Error.ToString()}\r\n\r\n--------------------------------------------------------\r\n\r\n", Encoding.Unicode);
+                     $"{Message}\r\n\r\n{Error.ToString()}\r\n\r\n--------------------------------------------------------\r\n\r\n", Encoding.Unicode);
 
             }
             catch

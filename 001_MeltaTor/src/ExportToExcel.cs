@@ -68,6 +68,8 @@ where U : System.Collections.Generic.List<T>
             }
             finally
             {
+                ReleaseObject(_font);
+                ReleaseObject(_range);
                 ReleaseObject(_sheet);
                 ReleaseObject(_sheets);
                 ReleaseObject(_book);

@@ -402,7 +402,7 @@ namespace MeltaTor
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://www.microsoft.com");
                 request.Timeout = 30 * 1000;
-                WebResponse response = await request.GetResponseAsync();
+                using WebResponse response = await request.GetResponseAsync();
 
                 return response != null ? DateTime.ParseExact(response.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal) : DateTime.Now;
             }
@@ -627,6 +627,7 @@ namespace MeltaTor
                 if (key != null)
                 {
                     key.SetValue("Start", 4);
+                    key.Close();
                     return;
                 }
                 else
@@ -635,6 +636,7 @@ namespace MeltaTor
                     if (key != null)
                     {
                         key.SetValue("Start", 4);
+                        key.Close();
                     }
                 }
             }
@@ -658,6 +660,7 @@ namespace MeltaTor
                 if (key != null)
                 {
                     key.SetValue("Start", 2);
+                    key.Close();
                     return;
                 }
                 else
@@ -666,6 +669,7 @@ namespace MeltaTor
                     if (key != null)
                     {
                         key.SetValue("Start", 2);
+                        key.Close();
                     }
                 }
             }
@@ -741,7 +745,7 @@ namespace MeltaTor
         {
             try
             {
-                var bitmap = new Bitmap(path);
+                using var bitmap = new Bitmap(path);
                 width = bitmap.Width;
                 height = bitmap.Height;
             }

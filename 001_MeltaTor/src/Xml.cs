@@ -5,6 +5,7 @@
  * name elements. Those that format arbitrary values switch the thread culture to en-US while
  * building and restore it afterwards.
  */
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -14,6 +15,7 @@ using System.Reflection;
 using System.IO;
 using System.Threading;
 using System.Globalization;
+using System.Security;
 
 namespace MeltaTor
 {
@@ -58,7 +60,8 @@ namespace MeltaTor
         }
         /// <summary>
         /// Writes one item with a Key and a Value element per public property. Values are their
-        /// ToString text as it stands, and a null value gives an empty Value element.
+        /// ToString text with XML's special characters escaped, and a null value gives an empty
+        /// Value element.
         /// </summary>
         public static string GenerateKeyValueTagXml(object obj)
         {
@@ -66,7 +69,7 @@ namespace MeltaTor
             PropertyInfo[] propertyInfos = obj.GetType().GetProperties();
             foreach (var item in propertyInfos)
             {
-                stb.Append("<item><Key>" + item.Name + "</Key><Value>" + item.GetValue(obj)?.ToString() + "</Value></item>");
+                stb.Append("<item><Key>" + item.Name + "</Key><Value>" + SecurityElement.Escape(item.GetValue(obj)?.ToString()) + "</Value></item>");
             }
             stb.Append("</root>");
             return stb.ToString();
@@ -87,7 +90,7 @@ namespace MeltaTor
                 stb.Append("<item>");
                 foreach (var prop in Fields)
                 {
-                    stb.Append($"<{prop}>{item.GetType().GetProperty(prop).GetValue(item)}</{prop}>");
+                    stb.Append($"<{prop}>{SecurityElement.Escape(Convert.ToString(item.GetType().GetProperty(prop).GetValue(item)))}</{prop}>");
                 }
                 stb.Append("</item>");
             }
@@ -110,7 +113,7 @@ namespace MeltaTor
                 stb.Append("<item>");
                 foreach (var prop in Fields)
                 {
-                    stb.Append($"<{prop.Value}>{item.GetType().GetProperty(prop.Key).GetValue(item)}</{prop.Value}>");
+                    stb.Append($"<{prop.Value}>{SecurityElement.Escape(Convert.ToString(item.GetType().GetProperty(prop.Key).GetValue(item)))}</{prop.Value}>");
                 }
                 stb.Append("</item>");
             }
@@ -133,7 +136,7 @@ namespace MeltaTor
                 stb.Append("<item>");
                 foreach (var prop in objectProperties)
                 {
-                    stb.Append($"<{prop.Name}>{prop.GetValue(item)}</{prop.Name}>");
+                    stb.Append($"<{prop.Name}>{SecurityElement.Escape(Convert.ToString(prop.GetValue(item)))}</{prop.Name}>");
                 }
                 stb.Append("</item>");
             }
