@@ -259,12 +259,12 @@ namespace Tests
             table.Rows.Add("Bob", DBNull.Value);
             var path = Path.Combine(Folder, "people.xlsx");
             var file = new ExcelFile { Path = path };
-            file.ExcelSheets.Add(new ExcelSheet { Name = "People", Content = table });
+            file.ExcelSheets.Add(new ExcelSheet { Name = "My People", Content = table });
             Assert.Equal(Excel.RertunValues.ExportSuccessfully, Excel.Export(file));
 
             var read = new ExcelFile { Path = path };
             Assert.Equal(Excel.RertunValues.Successfully, Excel.GetSchema(ref read));
-            Assert.Equal("People", read.ExcelSheets.Single().Name);
+            Assert.Equal("My People", read.ExcelSheets.Single().Name);
             Assert.Equal(Excel.RertunValues.ImportSuccessfully, Excel.Import(ref read));
             var content = read.ExcelSheets.Single().Content;
             Assert.Equal("Tabriz", content.Rows[0]["City"]);
@@ -278,12 +278,12 @@ namespace Tests
         public void ExportsAListUnderTheTemplatesHeaders()
         {
             var user = Guid.NewGuid();
-            var folder = Path.Combine(Directory.GetCurrentDirectory(), "~", "UserFolders", user.ToString());
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserFolders", user.ToString());
             try
             {
                 var result = Excel.CreateFileForExport(new Row { Name = "Full name", City = "0" }, new List<Row> { new Row { Name = "Ann", City = "Tabriz" } }, "grid", user);
-                Assert.StartsWith("../UserFolders/" + user + "/export/grid", result);
-                var written = new ExcelFile { Path = Directory.GetFiles(folder, "*.xls", SearchOption.AllDirectories).Single() };
+                Assert.StartsWith(Path.Combine(folder, "export", "grid"), result);
+                var written = new ExcelFile { Path = result };
                 Excel.GetSchema(ref written);
                 Excel.Import(ref written);
                 var content = written.ExcelSheets.Single().Content;
@@ -292,7 +292,7 @@ namespace Tests
             }
             finally
             {
-                Directory.Delete(Path.Combine(Directory.GetCurrentDirectory(), "~", "UserFolders", user.ToString()), true);
+                Directory.Delete(folder, true);
             }
         }
 
@@ -309,15 +309,18 @@ namespace Tests
         public void ReadsTheTablesOfADatabaseFile()
         {
             var (seller, customer, goods) = SaveParties();
+            Assert.True(AccessDB.ExecuteCommand("CREATE TABLE [Old Goods] (ID COUNTER PRIMARY KEY, Name Text(50))"));
             var file = new AccessFile { Path = DatabasePath };
             Assert.Equal(Access.RertunValues.Successfully, Access.GetSchema(ref file));
             var goodsTable = file.AccessTables.Single(t => t.Name == "Goods_Tbl");
             Assert.StartsWith("ID,Code,Name", goodsTable.Columns);
+            Assert.Equal("ID,Name", file.AccessTables.Single(t => t.Name == "Old Goods").Columns);
 
-            file.AccessTables.RemoveAll(t => t.Name != "Unit_Tbl");
-            file.AccessTables[0].Condition = "Code = '164'";
+            file.AccessTables.RemoveAll(t => t.Name != "Unit_Tbl" && t.Name != "Old Goods");
+            file.AccessTables.Single(t => t.Name == "Unit_Tbl").Condition = "Code = '164'";
             Assert.Equal(Access.RertunValues.Successfully, Access.Import(ref file));
-            Assert.Equal("کیلوگرم", file.AccessTables[0].Content.Rows.Cast<DataRow>().Single()["Name"]);
+            Assert.Equal("کیلوگرم", file.AccessTables.Single(t => t.Name == "Unit_Tbl").Content.Rows.Cast<DataRow>().Single()["Name"]);
+            file.AccessTables.RemoveAll(t => t.Name != "Unit_Tbl");
 
             file.AccessTables[0].Condition = "NoSuchColumn = 1";
             Assert.Equal(Access.RertunValues.ReadingError, Access.Import(ref file));

@@ -9,6 +9,7 @@
  */
 using System.Data.Common;
 using System.IO;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using Microsoft.Data.Sqlite;
 
@@ -90,7 +91,8 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// Tables (TABLE_NAME, TABLE_TYPE "TABLE"; a worksheet is named after its sheet and "$"),
+        /// Tables (TABLE_NAME, TABLE_TYPE "TABLE"; a worksheet is named after its sheet and "$", in
+        /// single quotes when the name has other than letters, digits and underscores),
         /// Views (TABLE_NAME) and Columns (TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION, DATA_TYPE in
         /// column order), the last narrowed by the table name in the third restriction.
         /// </summary>
@@ -139,7 +141,7 @@ namespace System.Data.OleDb
             {
                 if (type == "table")
                     foreach (var sheet in Workbook.Worksheets)
-                        table.Rows.Add(sheet.Name + "$", "TABLE");
+                        table.Rows.Add(Regex.IsMatch(sheet.Name, @"^\w+$") ? sheet.Name + "$" : "'" + sheet.Name.Replace("'", "''") + "$'", "TABLE");
                 return table;
             }
             var names = OleDbSql.Query(this, "SELECT name FROM sqlite_master WHERE type = '" + type + "' AND name NOT LIKE 'sqlite_%' ORDER BY name", null);

@@ -35,7 +35,7 @@ namespace CalsaTia.Sources
             if (!File.Exists(accessFile.Path))
                 return RertunValues.FileNotFound;
 
-            OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, accessFile.Path));
+            using OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, accessFile.Path));
             conn.Open();
 
             foreach (System.Data.DataRow AccessTables in conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null).Rows)
@@ -46,7 +46,7 @@ namespace CalsaTia.Sources
                 {
                     // "top 1" reads at most one row; only the result's column names are used, so
                     // an empty table still yields its columns.
-                    OleDbCommand cmd = new OleDbCommand("select top 1 * from " + AccessTables["table_name"].ToString(), conn);
+                    OleDbCommand cmd = new OleDbCommand("select top 1 * from [" + AccessTables["table_name"].ToString() + "]", conn);
                     System.Data.DataTable dt = new System.Data.DataTable();
                     dt.Load(cmd.ExecuteReader());
                     accessFile.AccessTables.Add(new AccessTable()
@@ -61,7 +61,7 @@ namespace CalsaTia.Sources
             // see both kinds in one list.
             foreach (System.Data.DataRow AccessTables in conn.GetOleDbSchemaTable(OleDbSchemaGuid.Views, null).Rows)
             {
-                OleDbCommand cmd = new OleDbCommand("select top 1 * from " + AccessTables["table_name"].ToString(), conn);
+                OleDbCommand cmd = new OleDbCommand("select top 1 * from [" + AccessTables["table_name"].ToString() + "]", conn);
                 System.Data.DataTable dt = new System.Data.DataTable();
                 dt.Load(cmd.ExecuteReader());
                 accessFile.AccessTables.Add(new AccessTable()
@@ -86,14 +86,14 @@ namespace CalsaTia.Sources
         {
             try
             {
-                OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, accessFile.Path));
+                using OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, accessFile.Path));
                 conn.Open();
 
                 foreach (AccessTable AccessTables in accessFile.AccessTables)
                 {
                     // Condition is either empty or starts with " where ", e.g. Name "Orders" with
-                    // condition "Id > 5" gives "select * from Orders  where Id > 5".
-                    OleDbCommand cmd = new OleDbCommand(string.Format("select * from {0} {1}", AccessTables.Name , AccessTables.Condition), conn);
+                    // condition "Id > 5" gives "select * from [Orders]  where Id > 5".
+                    OleDbCommand cmd = new OleDbCommand(string.Format("select * from [{0}] {1}", AccessTables.Name , AccessTables.Condition), conn);
                     AccessTables.Content = new System.Data.DataTable();
                     AccessTables.Content.Load(cmd.ExecuteReader());
                 }

@@ -33,10 +33,11 @@ namespace CalsaTia.Sources
 
         #region Methods
         /// <summary>
-        /// Schema names end in "$"; removing it gives the bare sheet name, which is bracketed and
-        /// suffixed again when queried, e.g. "Sales$" is stored as "Sales" and read as "[Sales$]".
-        /// Any exception, not just a missing file, returns FileNotFound, and sheets added before
-        /// the failure stay in the list.
+        /// Sheet names end in "$", quoted when they hold a space ("'My Sales$'"); without the quotes
+        /// and the "$" the bare sheet name is bracketed and suffixed again when queried, e.g.
+        /// "Sales$" is stored as "Sales" and read as "[Sales$]". Names without the "$" are defined
+        /// names, not sheets, and are skipped. Any exception, not just a missing file, returns
+        /// FileNotFound, and sheets added before the failure stay in the list.
         /// </summary>
         public static RertunValues GetSchema(ref ExcelFile excelFile)
         {
@@ -45,14 +46,17 @@ namespace CalsaTia.Sources
                 if (!File.Exists(excelFile.Path))
                     return RertunValues.FileNotFound;
 
-                OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
+                using OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
                 conn.Open();
 
                 foreach (DataRow ExcelSheets in conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null).Rows)
                 {
+                    var tableName = ExcelSheets["table_name"].ToString().Trim('\'');
+                    if (!tableName.EndsWith("$"))
+                        continue;
                     var TheExcelSheet = new ExcelSheet()
                     {
-                        Name = ExcelSheets["table_name"].ToString().Replace("$", string.Empty),
+                        Name = tableName.Replace("$", string.Empty),
                     };
 
                     // The whole sheet is read, but only its column names are kept here; Content
@@ -79,7 +83,7 @@ namespace CalsaTia.Sources
         /// </summary>
         public static RertunValues Import(ref ExcelFile excelFile)
         {
-            OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
+            using OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
             conn.Open();
 
             foreach (ExcelSheet ExcelSheets in excelFile.ExcelSheets)
@@ -110,8 +114,8 @@ namespace CalsaTia.Sources
                 var item = TheObj.GetType().GetProperties()[i];
 
                 // Only properties declared as string pass, and a template value of "0" also marks
-                // a property to be left out.
-                if (item.GetValue(obj, null) != null && !item.PropertyType.IsGenericType && !item.PropertyType.BaseType.IsGenericType && item.PropertyType.FullName == "System.String" && item.GetValue(obj, null).ToString() != "0")
+                // a property to be left out; a header already added is not added again.
+                if (item.GetValue(obj, null) != null && !item.PropertyType.IsGenericType && item.PropertyType.BaseType?.IsGenericType != true && item.PropertyType.FullName == "System.String" && item.GetValue(obj, null).ToString() != "0" && !dt.Columns.Contains(item.GetValue(obj, null).ToString()))
                 {
                     dt.Columns.Add(item.GetValue(obj, null).ToString());
                 }
@@ -142,13 +146,10 @@ namespace CalsaTia.Sources
             var excelFile = new ExcelFile();
 
             // The file name joins GridName, the first five characters of a new GUID, and the
-            // unpadded year, month and day, followed by ".xls".
+            // unpadded year, month and day, followed by ".xls"; its folder is under the program's.
             var fileName = Guid.NewGuid().ToString().Substring(0, 5);
-            var folderPath5 = "~/UserFolders/" + userID + "/export";
-            excelFile.Path = folderPath5 + "\\" + GridName + fileName + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls";
-            // The returned path has the same file name as the written one, but starts with "../"
-            // instead of "~/".
-            var folderPath2 = "../UserFolders/" + userID + "/export/" + GridName + fileName + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls";
+            var folderPath5 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserFolders", userID.ToString(), "export");
+            excelFile.Path = Path.Combine(folderPath5, GridName + fileName + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls");
             if (!Directory.Exists(folderPath5))
             {
                 Directory.CreateDirectory(folderPath5);
@@ -161,10 +162,10 @@ namespace CalsaTia.Sources
             };
             excelFile.ExcelSheets.Add(ModelSheet);
 
-            // On success the caller gets the "../" path; otherwise it gets fixed message text, so
-            // callers tell the cases apart by comparing strings.
+            // On success the caller gets the written file's path; otherwise it gets fixed message
+            // text, so callers tell the cases apart by comparing strings.
             if (Export(excelFile) == RertunValues.ExportSuccessfully)
-                return folderPath2;
+                return excelFile.Path;
             else
                 return "this file not export";
         }
@@ -209,7 +210,7 @@ namespace CalsaTia.Sources
         /// </summary>
         public static RertunValues Export(ExcelFile excelFile)
         {
-            OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
+            using OleDbConnection conn = new OleDbConnection(string.Format(connectionString2007, excelFile.Path));
             conn.Open();
 
             foreach (ExcelSheet ExcelSheets in excelFile.ExcelSheets)
