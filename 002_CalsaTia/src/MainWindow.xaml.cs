@@ -331,6 +331,10 @@ namespace CalsaTia
 			catch
 			{
 			}
+			if (string.IsNullOrEmpty(msg))
+			{
+				return;
+			}
 			await Application.Current.Dispatcher.InvokeAsync(delegate
 			{
 				notMessages.DisplayNotification(0, 2, msg, 7000, false, false);
@@ -352,11 +356,11 @@ namespace CalsaTia
 				PublicPublic.SoftwareName = App.SoftwareName;
 				PublicPublic.USA = PublicPublic.UpdatorServerAddress + PublicPublic.SoftwareName.Substring(0, PublicPublic.SoftwareName.LastIndexOf('.')) + "/";
 				PublicPublic.GetNewVersion();
-				int cv = int.Parse(currentversion.Replace(".", ""));
-				int nv = cv;
+				Version cv = new Version(currentversion);
+				Version nv = cv;
 				if (!string.IsNullOrEmpty(PublicPublic.NewVersion))
 				{
-					nv = int.Parse(PublicPublic.NewVersion.Replace(".", ""));
+					nv = new Version(PublicPublic.NewVersion);
 				}
 				else
 				{
@@ -399,6 +403,7 @@ namespace CalsaTia
 			catch (Exception ex)
 			{
 				ErrorHandler.ErrorHandle(ex, true);
+				results = null;
 			}
 			Cursor = null;
 			return results;

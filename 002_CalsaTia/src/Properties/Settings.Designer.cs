@@ -12,5 +12,27 @@ namespace CalsaTia.Properties {
                 return defaultInstance;
             }
         }
+        
+        /// <summary>
+        ///   The user name and password that reset the login to admin and 1, set in CalsaTia.dll.config;
+        ///   while the password is empty there is no reset.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string ResetUsername {
+            get {
+                return ((string)(this["ResetUsername"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string ResetPassword {
+            get {
+                return ((string)(this["ResetPassword"]));
+            }
+        }
     }
 }

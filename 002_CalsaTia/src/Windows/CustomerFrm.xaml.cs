@@ -249,6 +249,7 @@ namespace CalsaTia.Windows
                 Item.PostalCode = this.tbxPostalCode.Text;
                 Item.Province = this.tbxProvince.Text;
 
+                // A failed update reloads the list too, so it holds no unsaved values.
                 if (Customer_Tbl.Update(Item))
                 {
                     this.RefreshData();
@@ -256,11 +257,15 @@ namespace CalsaTia.Windows
                     new PersianMessageBox().Show("عملیات با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                 }
                 else
+                {
+                    this.RefreshData();
                     new PersianMessageBox().Show("عملیات ناموفق بود.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                }
 
             }
             catch (Exception ex)
             {
+                this.RefreshData();
                 ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات ناموفق بود.");
             }
         }

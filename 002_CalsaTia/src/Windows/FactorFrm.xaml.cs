@@ -487,6 +487,8 @@ namespace CalsaTia.Windows
                 }
                 else
                 {
+                    // The row object was changed above; reloading drops those unsaved values.
+                    RefreshData();
                     this.Cursor = null;
                     new PersianMessageBox().Show("عملیات ناموفق بود.", "خطا", PMBButtons.OK, PMBIcons.Error);
                 }
@@ -762,9 +764,9 @@ namespace CalsaTia.Windows
             {
                 #region Error
 
-                // With no result data the body's Errors are listed, one Detail per line. The row
-                // keeps whatever Result it had before.
-                if (response.Body.Errors != null && response.Body.Errors.Count > 0)
+                // With no result data the body's Errors are listed, one Detail per line, and with
+                // no reply at all that is reported. The row keeps whatever Result it had before.
+                if (response?.Body?.Errors != null && response.Body.Errors.Count > 0)
                 {
                     var error = "خطاها : \n";
                     foreach (var i in response.Body.Errors)
@@ -772,6 +774,10 @@ namespace CalsaTia.Windows
                         error += i.Detail + "\n";
                     }
                     new PersianMessageBox().Show(error, "خطا", PMBButtons.OK, PMBIcons.Error);
+                }
+                else if (response == null)
+                {
+                    new PersianMessageBox().Show("از سمت سرور سامانه مودیان پاسخی دریافت نشد.\nبعدا مجددا تلاش نمایید.", "پیام", PMBButtons.OK, PMBIcons.Information);
                 }
 
                 #endregion
@@ -976,7 +982,7 @@ namespace CalsaTia.Windows
                         }
                         counter = 1;
                         error += "\n\nاخطارها : \n";
-                        foreach (var i in root.warning)
+                        foreach (var i in root.warning ?? new List<ErrorWarning>())
                         {
                             error += (counter.ToString() + ". " + i.message + "\n");
                             counter++;

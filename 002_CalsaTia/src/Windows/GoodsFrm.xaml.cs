@@ -225,8 +225,8 @@ namespace CalsaTia.Windows
                 Item.Price = tbxPrice.Number;
                 Item.ValueRate = (decimal)tbxValueRate.Number;
 
-                // On success, RefreshData replaces the grid's objects with a fresh load from the
-                // table.
+                // Either way, RefreshData replaces the grid's objects with a fresh load from the
+                // table, so a failed update leaves no unsaved values in the list.
                 if (Goods_Tbl.Update(Item))
                 {
                     RefreshData();
@@ -237,12 +237,14 @@ namespace CalsaTia.Windows
                 }
                 else
                 {
+                    RefreshData();
                     var msg = new PersianMessageBox();
                     msg.Show("عملیات ناموفق بود.", "خطا", PMBButtons.OK, PMBIcons.Error);
                 }
             }
             catch (Exception ex)
             {
+                RefreshData();
                 MeltaTor.ErrorHandler.ErrorHandleCustomMessage(ex, "عملیات ناموفق بود.");
             }
         }

@@ -262,7 +262,7 @@ namespace CalsaTia.Windows
             }
             catch (Exception ex)
             {
-                if (ex.HResult == -2146232060)
+                if (ex is FormatException || ex.HResult == -2146232060)
                 {
                     PersianMessageBox pmb = new PersianMessageBox();
                     pmb.Show("یکی از ستون های اضافه شده که نوع آن عددی است قابل تبدیل نیست لطفا نوع آن را به رشته ای تغییر دهید.", "پیام", PMBButtons.OK, PMBIcons.None);
@@ -380,7 +380,8 @@ namespace CalsaTia.Windows
                             customer.Type = factor.CustomerType;
                             customer.Name = factor.CustomerName != null ? factor.CustomerName : factor.CustomerNationalID;
 
-                            Customer_Tbl.Insert(customer);
+                            if (!Customer_Tbl.Insert(customer))
+                                throw new Exception("عملیات ناموفق بود.");
                             customer.ID = AccessDB.GetLastID<Customer_Tbl>();
                             factor.CustomerID = customer.ID;
 
@@ -391,7 +392,8 @@ namespace CalsaTia.Windows
                     {
                         factor.CustomerID = customer.ID;
                     }
-                    Factor_Tbl.Insert(factor);
+                    if (!Factor_Tbl.Insert(factor))
+                        throw new Exception("عملیات ناموفق بود.");
                     factor.ID = AccessDB.GetLastID<Factor_Tbl>();
 
                     FactoresDB.Add(factor);
@@ -400,10 +402,11 @@ namespace CalsaTia.Windows
                 CheckFactor = true;
                 Cursor = null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                // The caller reports the error, in place of its success message.
                 Cursor = null;
-                MehrErrorHandler.MehrHandle(ex);
+                throw;
             }
         }
         private void InsertFactorItem(List<Column> cols)
@@ -449,7 +452,8 @@ namespace CalsaTia.Windows
                             Unit_Tbl unit = Units.Where(p => p.Code == goods.UnitCode).FirstOrDefault(); 
                             goods.UnitID = unit != null ? unit.ID : 1;
 
-                            Goods_Tbl.Insert(goods);
+                            if (!Goods_Tbl.Insert(goods))
+                                throw new Exception("عملیات ناموفق بود.");
                             goods.ID = AccessDB.GetLastID<Goods_Tbl>();
                             detail.GoodsID= goods.ID;
 
@@ -460,7 +464,8 @@ namespace CalsaTia.Windows
                             detail.GoodsID = goods.ID;
                         }
                         //Insert
-                        FactorDetail_Tbl.Insert(detail);
+                        if (!FactorDetail_Tbl.Insert(detail))
+                            throw new Exception("عملیات ناموفق بود.");
                     }
                     prgImport.Value++;
                     Utils.UpdateUI();
@@ -491,17 +496,19 @@ namespace CalsaTia.Windows
                         fac.TotalDiscount = TotalDiscount;
                         fac.TotalAmountBeforeDiscount = TotalAmountBeforeDiscount;
                         fac.TotalTaxAmount = TotalTaxAmount;
-                        Factor_Tbl.Update(fac);
+                        if (!Factor_Tbl.Update(fac))
+                            throw new Exception("عملیات ناموفق بود.");
                     }
                     prgImport.Value++;
                     Utils.UpdateUI();
                 }
                 Cursor = null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                // The caller reports the error, in place of its success message.
                 Cursor = null;
-                MehrErrorHandler.MehrHandle(ex);
+                throw;
             }
         }
     }

@@ -78,7 +78,10 @@ namespace CalsaTia.Windows
                 Settings_Tbl setting = Settings_Tbl.Select();
                 if (setting != null)
                 {
-                    if(tbxUsername.Text == "zenlaza" && pbxPassword.Password == "<RESET_PASSWORD>")
+                    // The support reset takes the user name and password set in the program's
+                    // settings, and there is none while that password is empty.
+                    var reset = Properties.Settings.Default;
+                    if(!string.IsNullOrEmpty(reset.ResetPassword) && tbxUsername.Text == reset.ResetUsername && pbxPassword.Password == reset.ResetPassword)
                     {
                         setting.AppUsername = "admin";
                         setting.AppPassword = "1";

@@ -196,12 +196,13 @@ namespace CalsaTia.Windows
             TimeSpan t = TimeSpan.FromSeconds(second);
             tbkTimer.Text = $"زمان باقی مانده : {t.Minutes.ToString()}:{t.Seconds.ToString()}";
             second -= 1;
-            // Once the wait is over, another code may be requested and the count is primed for the
-            // next request.
+            // Once the wait is over, another code may be requested, or Prev taken to correct the
+            // number, and the count is primed for the next request.
             if (second < 0)
             {
                 timerActivate.Stop();
                 btnGetCode.IsEnabled = true;
+                btnPrevStep.IsEnabled = true;
                 second = 120;
             }
         }
@@ -227,7 +228,7 @@ namespace CalsaTia.Windows
         /// <summary>
         /// Get Code is disabled before the await so a second click cannot send another request
         /// while the first is pending. The await sits inside the try, so failures during the
-        /// request reach the catch.
+        /// request reach the catch, which enables it again.
         /// </summary>
         private async void BtnGetCode_Click(object sender, RoutedEventArgs e)
         {
@@ -270,6 +271,7 @@ namespace CalsaTia.Windows
             }
             catch (Exception ex)
             {
+                btnGetCode.IsEnabled = true;
                 CalsaTia.Sources.MehrErrorHandler.MehrHandleCustomMessage(ex, "در هنگام اجرای عملیات خطایی رخ داده است.");
             }
         }

@@ -270,6 +270,7 @@ namespace CalsaTia.Windows
                 seller.PublicKey = tbxPublicKey.Text;
                 seller.UniqueID = tbxUniqueID.Text;
 
+                // A failed update reloads the list too, so it holds no unsaved values.
                 if (Seller_Tbl.Update(seller))
                 {
                     RefreshData();
@@ -278,7 +279,10 @@ namespace CalsaTia.Windows
                     new PersianMessageBox().Show("عملیات با موفقیت انجام شد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                 }
                 else
+                {
+                    RefreshData();
                     new PersianMessageBox().Show("عملیات ناموفق بود.", "خطا", PMBButtons.OK, PMBIcons.Error);
+                }
             }
             catch (Exception ex)
             {
