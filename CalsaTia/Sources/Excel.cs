@@ -121,9 +121,9 @@ namespace CalsaTia.Sources
                 }
             }
 
-            for (int i1 = 0; i1 < objList.Count; i1++)
+            for (int i = 0; i < objList.Count; i++)
             {
-                var item1 = objList[i1];
+                var entity = objList[i];
                 DataRow row = dt.NewRow();
 
                 // Each column is filled from the template property whose value equals the column
@@ -136,7 +136,7 @@ namespace CalsaTia.Sources
                         var item = TheObj.GetType().GetProperties()[j];
                         if (item.GetValue(obj, null) != null && item.GetValue(obj, null).ToString() == col.ColumnName)
                         {
-                            row[col] = item1.GetType().GetProperty(item.Name).GetValue(objList[i1], null);
+                            row[col] = entity.GetType().GetProperty(item.Name).GetValue(objList[i], null);
                         }
                     }
                 }
@@ -148,11 +148,11 @@ namespace CalsaTia.Sources
             // The file name joins GridName, the first five characters of a new GUID, and the
             // unpadded year, month and day, followed by ".xls"; its folder is under the program's.
             var fileName = Guid.NewGuid().ToString().Substring(0, 5);
-            var folderPath5 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserFolders", userID.ToString(), "export");
-            excelFile.Path = Path.Combine(folderPath5, GridName + fileName + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls");
-            if (!Directory.Exists(folderPath5))
+            var exportFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserFolders", userID.ToString(), "export");
+            excelFile.Path = Path.Combine(exportFolder, GridName + fileName + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls");
+            if (!Directory.Exists(exportFolder))
             {
-                Directory.CreateDirectory(folderPath5);
+                Directory.CreateDirectory(exportFolder);
             }
 
             var ModelSheet = new ExcelSheet()

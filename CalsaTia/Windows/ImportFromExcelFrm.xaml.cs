@@ -44,7 +44,7 @@ namespace CalsaTia.Windows
         }
 
         #region Winow      
-        private void SecurityMetroWindow_KeyDown(object sender, KeyEventArgs e)
+        private void Window_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
             {

@@ -73,7 +73,7 @@ namespace CalsaTia.Windows
         /// <summary>
         /// Only Escape is acted on; every other key is left to the window's normal handling.
         /// </summary>
-        private void SecurityMetroWindow_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void Window_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
                 this.Close();
