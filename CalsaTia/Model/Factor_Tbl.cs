@@ -86,10 +86,10 @@ namespace CalsaTia.Model
             {
                 switch (Subject)
                 {
-                    case 1: return "اصلی";
-                    case 2: return "اصلاحی";
-                    case 3: return "ابطالی";
-                    case 4: return "برگشت از فروش";
+                    case (int)FactorSubjectEnum.Main: return "اصلی";
+                    case (int)FactorSubjectEnum.Correction: return "اصلاحی";
+                    case (int)FactorSubjectEnum.Deportation: return "ابطالی";
+                    case (int)FactorSubjectEnum.ReturnOfSale: return "برگشت از فروش";
                     default: return "";
                 }
             }
@@ -104,10 +104,10 @@ namespace CalsaTia.Model
             {
                 switch (Subject)
                 {
-                    case 1: return Brushes.LightGreen;
-                    case 2: return Brushes.SkyBlue;
-                    case 3: return Brushes.IndianRed;
-                    case 4: return Brushes.Purple;
+                    case (int)FactorSubjectEnum.Main: return Brushes.LightGreen;
+                    case (int)FactorSubjectEnum.Correction: return Brushes.SkyBlue;
+                    case (int)FactorSubjectEnum.Deportation: return Brushes.IndianRed;
+                    case (int)FactorSubjectEnum.ReturnOfSale: return Brushes.Purple;
                     default: return Brushes.OrangeRed;
                 }
             }
@@ -119,11 +119,11 @@ namespace CalsaTia.Model
             {
                 switch (Result)
                 {
-                    case -2: return Brushes.IndianRed;
-                    case -1: return Brushes.Orange;
-                    case 1: return Brushes.LightGreen;
-                    case 2: return Brushes.DarkGray;
-                    case 3: return Brushes.OrangeRed;
+                    case (int)FactorResultEnum.HasError: return Brushes.IndianRed;
+                    case (int)FactorResultEnum.HasWarnning: return Brushes.Orange;
+                    case (int)FactorResultEnum.NoError: return Brushes.LightGreen;
+                    case (int)FactorResultEnum.SendSuccessfully: return Brushes.DarkGray;
+                    case (int)FactorResultEnum.NoSend: return Brushes.OrangeRed;
                     default: return Brushes.Transparent;
                 }
             }
@@ -135,11 +135,11 @@ namespace CalsaTia.Model
             {
                 switch (Result)
                 {
-                    case -2: return "خطا";
-                    case -1: return "اخطار";
-                    case 1: return "موفق";
-                    case 2: return "ارسال شد";
-                    case 3: return "ارسال نشده";
+                    case (int)FactorResultEnum.HasError: return "خطا";
+                    case (int)FactorResultEnum.HasWarnning: return "اخطار";
+                    case (int)FactorResultEnum.NoError: return "موفق";
+                    case (int)FactorResultEnum.SendSuccessfully: return "ارسال شد";
+                    case (int)FactorResultEnum.NoSend: return "ارسال نشده";
                     default: return "";
                 }
             }

@@ -113,7 +113,7 @@ namespace CalsaTia.Sources
 
             InvoiceDto invoice = null;
 
-            if (factor.Subject == 1) // فروش عمده به مشترک دارای کد اقتصادی)
+            if (factor.Subject == (int)FactorSubjectEnum.Main) // فروش عمده به مشترک دارای کد اقتصادی)
             {
                 // Only this branch writes the newly generated tax ID back onto the factor, so the
                 // caller can keep it.
@@ -196,7 +196,7 @@ namespace CalsaTia.Sources
                     invoice.Payments.Add(add);
                 }
             }
-            else if (factor.Subject == 2) // فروش عمده به مشترک فاقد کد اقتصادی
+            else if (factor.Subject == (int)FactorSubjectEnum.Correction) // فروش عمده به مشترک فاقد کد اقتصادی
             {
                 // Buyer identity (Tob, Tinb, Bid) and invoice type and pattern are sent as null.
                 // Amounts and the payment are built as in the Subject 1 branch.
@@ -273,7 +273,7 @@ namespace CalsaTia.Sources
                     invoice.Payments.Add(add);
                 }
             }
-            else if (factor.Subject == 3) // سند مالی پایان دوره
+            else if (factor.Subject == (int)FactorSubjectEnum.Deportation) // سند مالی پایان دوره
             {
                 // Only the subject, seller ID, time, new tax ID and the factor's stored TaxID (as
                 // Irtaxid) are sent. All amounts, Body and Payments are null.

@@ -266,7 +266,7 @@ namespace CalsaTia.Windows
                     TotalTaxAmount = TotalTaxAmount,
                     TimeStr = DateTime.Now.ToString("HH:mm:ss"),
                     Pattern = 1,
-                    Subject = 1,
+                    Subject = (int)FactorSubjectEnum.Main,
                     Type = 1,
                     PaymentType = 1,
                 };
@@ -363,7 +363,7 @@ namespace CalsaTia.Windows
                 var factors = Factor_Tbl.SelectByParentID(item.ParentID != 0 ? item.ParentID : item.ID);
                 if (factors != null)
                 {
-                    if (factors.Any(p => p.Subject == 3))
+                    if (factors.Any(p => p.Subject == (int)FactorSubjectEnum.Deportation))
                     {
                         new PersianMessageBox().Show("صورتحساب اصلی ابطال شده است و امکان ویرایش وجود ندارد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                         return;
@@ -379,7 +379,7 @@ namespace CalsaTia.Windows
                     return;
                 }
 
-                if (item.Subject == 3)
+                if (item.Subject == (int)FactorSubjectEnum.Deportation)
                 {
                     new PersianMessageBox().Show("صورتحساب مورد نظر ابطال شده است و امکان ویرایش وجود ندارد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                     return;
@@ -526,7 +526,7 @@ namespace CalsaTia.Windows
                 var factors = Factor_Tbl.SelectByParentID(item.ParentID != 0 ? item.ParentID : item.ID);
                 if (factors != null)
                 {
-                    if (factors.Any(p => p.Subject == 3))
+                    if (factors.Any(p => p.Subject == (int)FactorSubjectEnum.Deportation))
                     {
                         new PersianMessageBox().Show("صورتحساب اصلی ابطال شده است و امکان ابطال وجود ندارد.", "پیام", PMBButtons.OK, PMBIcons.Information);
                         return;
@@ -542,7 +542,7 @@ namespace CalsaTia.Windows
                     return;
                 }
                 #endregion
-                if (item.Subject == 3)
+                if (item.Subject == (int)FactorSubjectEnum.Deportation)
                 {
                     new PersianMessageBox().Show("صورتحساب مورد نظر ابطال شده است.", "پیام", PMBButtons.OK, PMBIcons.Information);
                     return;

@@ -343,10 +343,10 @@ namespace CalsaTia.Windows
                     factor.SellerID = (int)cbxSeller.SelectedValue;
                     factor.FiscalYear = tbxYear.Number;
                     factor.Pattern = 1;
-                    factor.Subject = 1;
+                    factor.Subject = (int)FactorSubjectEnum.Main;
                     factor.Type = 1;
                     factor.PaymentType = 1;
-                    factor.Result = 3;
+                    factor.Result = (int)FactorResultEnum.NoSend;
                     foreach (Column col in cols)
                     {
                         MemberInfo memberInfo = factor.GetType().GetProperty(col.SystemName);
