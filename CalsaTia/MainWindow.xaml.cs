@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -42,7 +41,6 @@ namespace CalsaTia
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			PersianCalendar persianCalendar = new PersianCalendar();
 			string sTime = string.Format("{0:HH:mm tt}", DateTime.Now);
 			notMessages.DisplayNotification(0, 1, "ساعت ورود : " + sTime, 7000, false, false);
 			if (!App.ActiveResult.headerSerialResult.IsSupport)
@@ -387,7 +385,6 @@ namespace CalsaTia
 						if (desc.Length == 2)
 						{
 							results = desc[0];
-							_ = desc[1];
 						}
 						else if (desc.Length == 1)
 						{

@@ -135,7 +135,6 @@ where U : System.Collections.Generic.List<T>
         /// <returns></returns>
         private string[] CreateHeader()
         {
-            var props = typeof(T).GetProperties();
             var darr = new System.Collections.Generic.List<string>();
             foreach (var col in colums)
             {

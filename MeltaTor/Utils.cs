@@ -341,7 +341,6 @@ namespace MeltaTor
         public static DataTable ToDataTable<T>(List<T> items, List<string> prop, List<string> col)
         {
             var tb = new DataTable(typeof(T).Name);
-            var pr = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance);
             foreach (string s in col) tb.Columns.Add(s);
 
             foreach (var item in items)
@@ -681,7 +680,6 @@ namespace MeltaTor
 
         public static void SetScrollToHorizontalOffset(UIElement item, ScrollViewer scrollViewer)
         {
-            var child = item;
             ItemsPresenter items = (ItemsPresenter)scrollViewer.Content;
             scrollViewer.ScrollToHorizontalOffset(50);
         }

@@ -33,7 +33,7 @@ namespace CalsaTia.Model
         /// Fee after discount times rate over 100, cut toward zero by the long cast, e.g. 5000 at 9
         /// gives 450, and 1001 at 9.5 gives 95.095, stored as 95.
         /// </summary>
-        public long TaxRate { get => (long)((decimal)FeeDiscount * (GoodsValueRate / 100)); }
+        public long TaxRate { get => (long)(FeeDiscount * (GoodsValueRate / 100)); }
         public long TaxVop { get => 0; }
         /// <summary>
         /// Tax plus the discounted fee, e.g. 450 + 5000 = 5450.

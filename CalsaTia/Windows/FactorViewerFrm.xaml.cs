@@ -58,7 +58,7 @@ namespace CalsaTia.Windows
 
             //---------------------------------------
 
-            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, () =>
             {
                 try
                 {
@@ -70,7 +70,7 @@ namespace CalsaTia.Windows
                 {
                     MeltaTor.ErrorHandler.ErrorHandle(ex, true);
                 }
-            }));
+            });
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace CalsaTia.Windows
 
             //---------------------------------------
 
-            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, () =>
             {
                 try
                 {
@@ -53,7 +53,7 @@ namespace CalsaTia.Windows
                 {
                     MeltaTor.ErrorHandler.ErrorHandle(ex, true);
                 }
-            }));
+            });
         }
 
         private void Window_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)

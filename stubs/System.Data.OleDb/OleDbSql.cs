@@ -218,7 +218,7 @@ namespace System.Data.OleDb
                 for (var c = 1; c <= lastColumn; c++)
                 {
                     var cell = sheet.Cell(r, c);
-                    row[c - 1] = cell.IsEmpty() ? (object)DBNull.Value : cell.GetFormattedString();
+                    row[c - 1] = cell.IsEmpty() ? DBNull.Value : cell.GetFormattedString();
                 }
                 table.Rows.Add(row);
             }
